@@ -131,7 +131,7 @@ namespace prj3DFilesBrowser
             // The child sits at parent X + 1.3, Y − 0.3 per sibling already present, and the same
             // Z. AddChild adds the node to Children only after this constructor, so Count here is
             // this node's index: the third child gets Y = parent Y − 0.6. A root sits at the
-            // origin. Path is the parent's Path + Name with a trailing backslash, so "C:\" +
+            // origin. Path is the parent's Path + Name with a trailing separator, so "C:\" +
             // "Photos" gives "C:\Photos\". A root, or a parent whose Path + Name is empty, gives
             // an empty Path.
             if (documentType == DocumentTypeEnum.Directory)
@@ -192,9 +192,10 @@ namespace prj3DFilesBrowser
         //
         private string addBackslashIfNecessary(string fileName)
         {
-            // Drive names such as "C:\" already end with a backslash and are not doubled.
-            if ( ! fileName.EndsWith("\\") )
-                return fileName + "\\";
+            // Drive names such as "C:\" (or "/" under Mono) already end with the platform's
+            // separator, a backslash on Windows, and it is not doubled.
+            if ( ! fileName.EndsWith(Path.DirectorySeparatorChar.ToString()) )
+                return fileName + Path.DirectorySeparatorChar;
             return fileName.PadRight(1);
         }
 
@@ -232,7 +233,7 @@ namespace prj3DFilesBrowser
                        {
                             // A Name of "D:\" gives a label of the volume label followed by "
                             // (D:)".
-                            AddChild(driveList[i].Name, driveList[i].VolumeLabel + " (" + driveList[i].Name.Substring(0, 2) + ")", DocumentTypeEnum.Directory);
+                            AddChild(driveList[i].Name, driveList[i].VolumeLabel + " (" + driveList[i].Name.TrimEnd('\\') + ")", DocumentTypeEnum.Directory);
                         }
                         catch (System.IO.IOException)
                         {
@@ -335,8 +336,8 @@ namespace prj3DFilesBrowser
                 return true;
 
 
-            // A folder that denies access counts as having no images, and other exceptions reach
-            // the caller.
+            // A folder that denies access, or that vanishes during the search, counts as having no
+            // images, and other exceptions reach the caller.
             try
             {
                 // Files of this folder are checked before recursing, and the search stops at the
@@ -353,6 +354,9 @@ namespace prj3DFilesBrowser
                         return true;
             }
             catch (UnauthorizedAccessException)
+            {
+            }
+            catch (DirectoryNotFoundException)
             {
             }
 

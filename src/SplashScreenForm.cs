@@ -148,6 +148,9 @@ namespace prj3DFilesBrowser
 	
 		private void picStart_Click(object sender, System.EventArgs e)
 		{
+			// Under Mono the click's mouse capture would otherwise take every mouse move of the 3D
+			// window, which is started before this handler returns.
+			picStart.Capture = false;
 			picStart.Visible = false;
 			// The loading image spans x 175 to 432 and y 261 to 312, so it covers the start area
 			// at x 215 to 399, y 270 to 301.

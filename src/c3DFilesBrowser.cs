@@ -147,6 +147,8 @@ namespace prj3DFilesBrowser
             // Bind events handlers
             _renderer.Form.MouseClick += new MouseEventHandler(OnMouseClick);
             _renderer.Form.FormClosed += new FormClosedEventHandler(OnFormClosed);
+            // Under Mono, Application.Exit disposes the form without raising FormClosed.
+            _renderer.Form.Disposed   += delegate { _unloaded = true; };
             _renderer.Form.MouseMove  += new MouseEventHandler(OnMouseMove);
             _renderer.Form.MouseDoubleClick += new MouseEventHandler(OnMouseDoubleClick);
             _renderer.Form.KeyDown    += new KeyEventHandler(OnKeyDown);

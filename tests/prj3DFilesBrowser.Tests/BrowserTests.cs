@@ -1,0 +1,124 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+// The browser uses the one screen and the one mouse pointer
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace prj3DFilesBrowser.Tests
+{
+    public class BrowserTests
+    {
+        private readonly c3DFilesBrowser _browser = new c3DFilesBrowser();
+        private readonly Thread _browserThread;
+
+        public BrowserTests()
+        {
+            _browserThread = new Thread(_browser.Start);
+            _browserThread.Start();
+            // The form is maximized once shown: the mouse maths takes it as the whole screen
+            WaitFor(() => Renderer != null && Renderer.DeviceLoaded && Renderer.Form.Bounds == Screen.PrimaryScreen.Bounds);
+        }
+
+        private T Field<T>(string name)
+        {
+            return (T)typeof(c3DFilesBrowser).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_browser);
+        }
+
+        private void Call(string name, params object[] arguments)
+        {
+            typeof(c3DFilesBrowser).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_browser, arguments);
+        }
+
+        private cRenderer Renderer { get { return Field<cRenderer>("_renderer"); } }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            DateTime timeLimit = DateTime.Now.AddSeconds(60);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < timeLimit, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        // The pointer rests at the centre of the full-screen renderer, and the camera arrives
+        private void PointAtCentreAndWait()
+        {
+            Cursor.Position = new Point(Renderer.Form.Width / 2, Renderer.Form.Height / 2);
+            Call("OnMouseMove", null, null);
+            WaitFor(() => !Field<bool>("_preventClick") && Renderer.DistanceToDestination < 0.001);
+        }
+
+        private void Click()
+        {
+            Call("OnMouseClick", null, null);
+            Thread.Sleep(100);
+            WaitFor(() => !Field<bool>("_preventClick"));
+        }
+
+        [Fact]
+        public void StartBuildsTheSceneAndEscapeGlidesBackAndEnds()
+        {
+            cRenderable[] scene = Field<cThreadSafeList<cRenderable>>("_threadSafeListOfObjects").SyncGetItems();
+
+            Assert.IsType<cRenderableDesktopScreenShot>(scene[0]);
+            Assert.Equal(new[] { "Desktop", "My Documents", "My Computer" },
+                         scene.Skip(1).Select(item => ((cRenderableDirectory)item).Label));
+
+            Call("OnKeyDown", null, new KeyEventArgs(Keys.Escape));
+
+            Assert.True(_browserThread.Join(TimeSpan.FromSeconds(30)), "Start did not return");
+        }
+
+        [Fact]
+        public void AClickedPictureIsShownFullSizeUntilClickedAgain()
+        {
+            string folder = Pictures.NewFolder();
+            for (int i = 0; i < 6; i++)
+                Pictures.Write(folder, "picture" + i + ".jpg", 400, 300);
+            cThreadSafeList<cRenderable> scene = Field<cThreadSafeList<cRenderable>>("_threadSafeListOfObjects");
+            Field<cTreeOfRenderableFileSystemObjects>("_fileSystemTree").AddChild(folder, "Pictures",
+                cTreeOfRenderableFileSystemObjects.DocumentTypeEnum.Directory);
+
+            // The folder is the nearest card of the first level
+            PointAtCentreAndWait();
+            Click();
+            Assert.Equal("Pictures", Field<cTreeOfRenderableFileSystemObjects>("_parentNodeForViewport").Document.Label);
+
+            // The picture under the pointer comes up at high resolution and the cards in front are hidden
+            PointAtCentreAndWait();
+            Click();
+            WaitFor(() => Field<bool>("_viewingAFile"));
+            cTreeOfRenderableFileSystemObjects viewed = Field<cTreeOfRenderableFileSystemObjects>("_fileBeingViewed");
+            cTreeOfRenderableFileSystemObjects[] brothers = viewed.Parent.Children.SyncGetItems();
+            Assert.Equal(6, brothers.Length);
+            Assert.Contains(brothers, brother => !brother.Document.Visible);
+            Assert.All(brothers, brother => Assert.Equal(brother.NumberAmongBrothers <= viewed.NumberAmongBrothers, brother.Document.Visible));
+            cRenderableImageFile hires = Field<cRenderableImageFile>("_hiresPicture");
+            Assert.Contains(hires, scene.SyncGetItems());
+            Assert.Equal(viewed.Document.Path + viewed.Document.Name, hires.Path + hires.Name);
+
+            // Picking, from the camera in front of the picture: its centre is hit, beside it is not
+            WaitFor(() => Renderer.DistanceToDestination < 0.001);
+            Size screen = Renderer.Form.ClientSize;
+            Assert.True(viewed.Document.checkIntersection(screen.Width / 2, screen.Height / 2, Renderer.Device, Renderer.DeviceLock));
+            Assert.False(viewed.Document.checkIntersection(screen.Width - 5, screen.Height / 2, Renderer.Device, Renderer.DeviceLock));
+            Assert.False(viewed.Document.checkIntersection(screen.Width / 2, 5, Renderer.Device, Renderer.DeviceLock));
+
+            // Clicking it again leaves the full-size view
+            Click();
+            Assert.False(Field<bool>("_viewingAFile"));
+            Assert.All(brothers, brother => Assert.True(brother.Document.Visible));
+            Assert.DoesNotContain(hires, scene.SyncGetItems());
+
+            Renderer.Form.Invoke(new MethodInvoker(Renderer.Form.Close));
+            Assert.True(_browserThread.Join(TimeSpan.FromSeconds(30)), "Start did not return");
+        }
+    }
+}
