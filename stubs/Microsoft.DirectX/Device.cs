@@ -6,17 +6,17 @@ using System.Windows.Forms;
 
 namespace Microsoft.DirectX.Direct3D
 {
-    public enum DeviceType { Hardware = 1, Reference = 2, Software = 3 }
-    [Flags] public enum CreateFlags { SoftwareVertexProcessing = 0x20, HardwareVertexProcessing = 0x40 }
-    public enum SwapEffect { Discard = 1, Flip = 2, Copy = 3 }
+    public enum DeviceType { Hardware = 1 }
+    [Flags] public enum CreateFlags { SoftwareVertexProcessing = 0x20 }
+    public enum SwapEffect { Discard = 1 }
     public enum DepthFormat { D16 = 80 }
-    public enum MultiSampleType { None = 0, NonMaskable = 1 }
-    public enum Cull { None = 1, Clockwise = 2, CounterClockwise = 3 }
-    [Flags] public enum ClearFlags { Target = 1, ZBuffer = 2, Stencil = 4 }
+    public enum MultiSampleType { NonMaskable = 1 }
+    public enum Cull { None = 1 }
+    [Flags] public enum ClearFlags { Target = 1, ZBuffer = 2 }
     [Flags] public enum Usage { None = 0 }
-    public enum Pool { Default = 0, Managed = 1, SystemMemory = 2 }
+    public enum Pool { Default = 0, Managed = 1 }
     [Flags] public enum VertexFormats { Position = 0x2, Diffuse = 0x40, Texture1 = 0x100 }
-    public enum PrimitiveType { TriangleList = 4, TriangleStrip = 5, TriangleFan = 6 }
+    public enum PrimitiveType { TriangleList = 4, TriangleStrip = 5 }
     [Flags] public enum LockFlags { None = 0 }
 
     public class PresentParameters
