@@ -30,9 +30,9 @@ namespace prj3DFilesBrowser.Tests
             return (T)typeof(c3DFilesBrowser).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_browser);
         }
 
-        private void Call(string name, params object[] arguments)
+        private object Call(string name, params object[] arguments)
         {
-            typeof(c3DFilesBrowser).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_browser, arguments);
+            return typeof(c3DFilesBrowser).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_browser, arguments);
         }
 
         private cRenderer Renderer { get { return Field<cRenderer>("_renderer"); } }
@@ -62,6 +62,51 @@ namespace prj3DFilesBrowser.Tests
             WaitFor(() => !Field<bool>("_preventClick"));
         }
 
+        // A folder of six pictures is added to the first level, where it is the nearest card, and
+        // clicked: the view frames its pictures
+        private cTreeOfRenderableFileSystemObjects ExpandAFolderOfPictures()
+        {
+            string folder = Pictures.NewFolder();
+            for (int i = 0; i < 6; i++)
+                Pictures.Write(folder, "picture" + i + ".jpg", 400, 300);
+            Field<cTreeOfRenderableFileSystemObjects>("_fileSystemTree").AddChild(folder, "Pictures",
+                cTreeOfRenderableFileSystemObjects.DocumentTypeEnum.Directory);
+
+            PointAtCentreAndWait();
+            Click();
+            cTreeOfRenderableFileSystemObjects folderInView = Field<cTreeOfRenderableFileSystemObjects>("_parentNodeForViewport");
+            Assert.Equal("Pictures", folderInView.Document.Label);
+            return folderInView;
+        }
+
+        private cTreeOfRenderableFileSystemObjects PickNode(Point pixel)
+        {
+            return (cTreeOfRenderableFileSystemObjects)Call("pickNode", pixel, Renderer.Device, Renderer.DeviceLock);
+        }
+
+        // A pixel where the pointer can rest with the condition holding. The camera follows the
+        // pointer's scroll value alone, so it is framed, as the program frames it, for one scroll
+        // value after another, and the pixels of that value are asked; the pointer does not move.
+        private Point FindRestingPixel(Func<Point, bool> condition)
+        {
+            Size screen = Renderer.Form.ClientSize;
+            Point[] pixels = (from y in Enumerable.Range(0, screen.Height / 4)
+                              from x in Enumerable.Range(0, screen.Width)
+                              select new Point(x, y * 4)).ToArray();
+            float[] scrolls = pixels.Select(pixel => (float)Call("calculateScrollPositionFromMouseCoordinates", pixel)).ToArray();
+            for (int y = 0; y < screen.Height; y += screen.Height / 8)
+            {
+                float scroll = (float)Call("calculateScrollPositionFromMouseCoordinates", new Point(screen.Width / 2, y));
+                Call("updateCameraPositionUnzoomed", scroll, Field<cTreeOfRenderableFileSystemObjects>("_parentNodeForViewport"));
+                WaitFor(() => Renderer.DistanceToDestination < 0.001);
+                Point[] found = pixels.Where((pixel, i) => Math.Abs(scrolls[i] - scroll) < 0.0005f && condition(pixel)).ToArray();
+                if (found.Length > 0)
+                    return found[found.Length / 2];
+            }
+            Assert.Fail("no pixel found");
+            return Point.Empty;
+        }
+
         [Fact]
         public void StartBuildsTheSceneAndEscapeGlidesBackAndEnds()
         {
@@ -79,17 +124,8 @@ namespace prj3DFilesBrowser.Tests
         [Fact]
         public void AClickedPictureIsShownFullSizeUntilClickedAgain()
         {
-            string folder = Pictures.NewFolder();
-            for (int i = 0; i < 6; i++)
-                Pictures.Write(folder, "picture" + i + ".jpg", 400, 300);
             cThreadSafeList<cRenderable> scene = Field<cThreadSafeList<cRenderable>>("_threadSafeListOfObjects");
-            Field<cTreeOfRenderableFileSystemObjects>("_fileSystemTree").AddChild(folder, "Pictures",
-                cTreeOfRenderableFileSystemObjects.DocumentTypeEnum.Directory);
-
-            // The folder is the nearest card of the first level
-            PointAtCentreAndWait();
-            Click();
-            Assert.Equal("Pictures", Field<cTreeOfRenderableFileSystemObjects>("_parentNodeForViewport").Document.Label);
+            ExpandAFolderOfPictures();
 
             // The picture under the pointer comes up at high resolution and the cards in front are hidden
             PointAtCentreAndWait();
@@ -118,6 +154,37 @@ namespace prj3DFilesBrowser.Tests
             Assert.DoesNotContain(hires, scene.SyncGetItems());
 
             Renderer.Form.Invoke(new MethodInvoker(Renderer.Form.Close));
+            Assert.True(_browserThread.Join(TimeSpan.FromSeconds(30)), "Start did not return");
+        }
+
+        [Fact]
+        public void RestingOnAnEntryOfTheRootBringsTheRootBackInView()
+        {
+            cTreeOfRenderableFileSystemObjects root = Field<cTreeOfRenderableFileSystemObjects>("_fileSystemTree");
+            cTreeOfRenderableFileSystemObjects pictures = ExpandAFolderOfPictures();
+            // The pointer moves over the pictures before it rests on an entry of the root
+            PointAtCentreAndWait();
+
+            Cursor.Position = FindRestingPixel(pixel => PickNode(pixel)?.Parent == root);
+            Call("OnMouseMove", null, null);
+
+            Assert.Same(pictures, Field<cTreeOfRenderableFileSystemObjects>("_parentNodeForViewport"));
+            WaitFor(() => Field<cTreeOfRenderableFileSystemObjects>("_parentNodeForViewport") == root);
+
+            Renderer.Form.Invoke(new MethodInvoker(Renderer.Form.Close));
+            Assert.True(_browserThread.Join(TimeSpan.FromSeconds(30)), "Start did not return");
+        }
+
+        [Fact]
+        public void AClickOnTheDesktopCaptureGlidesBackAndEnds()
+        {
+            cRenderableDesktopScreenShot desktop = Field<cRenderableDesktopScreenShot>("_desktopScreenShot");
+            Cursor.Position = FindRestingPixel(pixel => PickNode(pixel) == null &&
+                                                        desktop.checkIntersection(pixel.X, pixel.Y, Renderer.Device, Renderer.DeviceLock));
+
+            Call("OnMouseClick", null, null);
+
+            Assert.True(Field<bool>("_preventMouseMove"));
             Assert.True(_browserThread.Join(TimeSpan.FromSeconds(30)), "Start did not return");
         }
     }
