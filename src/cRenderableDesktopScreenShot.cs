@@ -43,6 +43,8 @@ namespace prj3DFilesBrowser
                 new Rectangle(0, 0, image_bmpScreenshot.Width, image_bmpScreenshot.Height),
                 //format of coordinates
                 GraphicsUnit.Pixel);
+            gfx_thumbnail.Dispose();
+            image_bmpScreenshot.Dispose();
 
             return bmp_thumbnail;
         }

@@ -52,7 +52,8 @@ namespace prj3DFilesBrowser
 
             /// <summary>
             /// The final values are targets set from other threads under their own locks. The
-            /// current values are the eased camera that the loop advances each frame.
+            /// current values are the eased camera that the loop advances each frame; the current
+            /// position is written under the position lock, so DistanceToDestination reads a pair.
             /// </summary>
             private Vector3 _finalCameraPosition;
             readonly private object _cameraPositionLock = new object();
@@ -201,7 +202,10 @@ namespace prj3DFilesBrowser
             {
                 get
                 {
-                    return CalculateDistanceBetweenVectors(currentCameraPosition, _finalCameraPosition);
+                    lock (_cameraPositionLock)
+                    {
+                        return CalculateDistanceBetweenVectors(currentCameraPosition, _finalCameraPosition);
+                    }
                 }
             }
 
@@ -219,12 +223,13 @@ namespace prj3DFilesBrowser
                 presentParams.SwapEffect = SwapEffect.Discard;
                 presentParams.EnableAutoDepthStencil = true;
                 presentParams.AutoDepthStencilFormat = DepthFormat.D16;
-                if (Program.bAntiAliasing)
+                int result, qualityLevels;
+                if (Program.bAntiAliasing && Manager.CheckDeviceMultiSampleType(0, DeviceType.Hardware, Manager.Adapters[0].CurrentDisplayMode.Format, true, MultiSampleType.NonMaskable, out result, out qualityLevels))
                 {
                     // MultiSampleQuality must be below the number of quality levels the adapter
                     // reports for NonMaskable, or device creation fails.
                     presentParams.MultiSample = MultiSampleType.NonMaskable;
-                    presentParams.MultiSampleQuality = 2;
+                    presentParams.MultiSampleQuality = Math.Min(2, qualityLevels - 1);
                 }
 
 
@@ -323,7 +328,7 @@ namespace prj3DFilesBrowser
                                 _lastTimerTick = Environment.TickCount;
                             }
 
-                            currentCameraPosition = currentCameraPosition + cameraAdjustment;
+                            lock (_cameraPositionLock) { currentCameraPosition = currentCameraPosition + cameraAdjustment; }
                             currentCameraTarget = currentCameraTarget + cameraTargetAdjustment;
                             bool isHourglass;
                             lock (hourglassLock) { isHourglass = _hourglass; }
@@ -429,7 +434,25 @@ namespace prj3DFilesBrowser
                             renderableItem.DrawPrimitives(_device, _deviceLock);
                         }
                         _device.EndScene();
-                        _device.Present();
+                        try
+                        {
+                            _device.Present();
+                        }
+                        catch (DeviceLostException)
+                        {
+                            // Present throws while the display is unavailable (workstation locked,
+                            // display mode changed). Once the device can be reset, the items get
+                            // their resources again, as at start.
+                            int result;
+                            if (!_device.CheckCooperativeLevel(out result) && result == (int)ResultCode.DeviceNotReset)
+                            {
+                                _device.Reset(presentParams);
+                                foreach (cRenderable renderableItem in renderableItemsSnapShot)
+                                {
+                                    _threadSafeListOfObjects_ItemAdded(renderableItem);
+                                }
+                            }
+                        }
                     }
                 }
             }

@@ -18,6 +18,43 @@ namespace Microsoft.DirectX.Direct3D
     [Flags] public enum VertexFormats { Position = 0x2, Diffuse = 0x40, Texture1 = 0x100 }
     public enum PrimitiveType { TriangleList = 4, TriangleStrip = 5 }
     [Flags] public enum LockFlags { None = 0 }
+    public enum Format { X8R8G8B8 = 22 }
+    public enum ResultCode { Success = 0, DeviceLost = unchecked((int)0x88760868), DeviceNotReset = unchecked((int)0x88760869), NotAvailable = unchecked((int)0x8876086A) }
+
+    /// <summary>
+    /// Thrown by Present while the display is unavailable; the stand-in device is never lost.
+    /// </summary>
+    public class DeviceLostException : Exception { }
+
+    public struct DisplayMode
+    {
+        public Format Format;
+    }
+
+    public class AdapterInformation
+    {
+        public DisplayMode CurrentDisplayMode { get { return new DisplayMode { Format = Format.X8R8G8B8 }; } }
+    }
+
+    public class AdapterListCollection
+    {
+        public AdapterInformation this[int adapter] { get { return new AdapterInformation(); } }
+    }
+
+    public sealed class Manager
+    {
+        public static AdapterListCollection Adapters { get { return new AdapterListCollection(); } }
+
+        /// <summary>
+        /// The stand-in device draws nothing, so it offers no multisampling.
+        /// </summary>
+        public static bool CheckDeviceMultiSampleType(int adapter, DeviceType deviceType, Format surfaceFormat, bool windowed, MultiSampleType multiSampleType, out int result, out int qualityLevels)
+        {
+            result = (int)ResultCode.NotAvailable;
+            qualityLevels = 0;
+            return false;
+        }
+    }
 
     public class PresentParameters
     {
@@ -93,6 +130,24 @@ namespace Microsoft.DirectX.Direct3D
         public void BeginScene() { }
         public void EndScene() { }
         public void Present() { }
+
+        /// <summary>
+        /// The stand-in device is never lost, so it is always operational.
+        /// </summary>
+        public bool CheckCooperativeLevel(out int result)
+        {
+            result = (int)ResultCode.Success;
+            return true;
+        }
+
+        /// <summary>
+        /// Raises DeviceLost, then DeviceReset, so that their handlers release and restore state.
+        /// </summary>
+        public void Reset(params PresentParameters[] presentationParameters)
+        {
+            if (DeviceLost != null) DeviceLost(this, EventArgs.Empty);
+            if (DeviceReset != null) DeviceReset(this, EventArgs.Empty);
+        }
         public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes) { }
         public void SetTexture(int stage, BaseTexture texture) { }
         public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }

@@ -162,8 +162,12 @@ namespace prj3DFilesBrowser.Tests
         {
             cTreeOfRenderableFileSystemObjects root = Field<cTreeOfRenderableFileSystemObjects>("_fileSystemTree");
             cTreeOfRenderableFileSystemObjects pictures = ExpandAFolderOfPictures();
-            // The pointer moves over the pictures before it rests on an entry of the root
+            // The pointer moves over the pictures before it rests on an entry of the root. It moves
+            // again once the camera has arrived, because on the way the centre may still be over
+            // an entry of the root
             PointAtCentreAndWait();
+            Call("OnMouseMove", null, null);
+            Assert.Same(pictures, Field<cTreeOfRenderableFileSystemObjects>("_lastParent"));
 
             Cursor.Position = FindRestingPixel(pixel => PickNode(pixel)?.Parent == root);
             Call("OnMouseMove", null, null);
