@@ -19,7 +19,7 @@ namespace Microsoft.DirectX.Direct3D
     public enum PrimitiveType { TriangleList = 4, TriangleStrip = 5 }
     [Flags] public enum LockFlags { None = 0 }
     public enum Format { X8R8G8B8 = 22 }
-    public enum ResultCode { Success = 0, DeviceLost = unchecked((int)0x88760868), DeviceNotReset = unchecked((int)0x88760869), NotAvailable = unchecked((int)0x8876086A) }
+    public enum ResultCode { Success = 0, DeviceNotReset = unchecked((int)0x88760869), NotAvailable = unchecked((int)0x8876086A) }
 
     /// <summary>
     /// Thrown by Present while the display is unavailable; the stand-in device is never lost.
@@ -130,6 +130,9 @@ namespace Microsoft.DirectX.Direct3D
         public void BeginScene() { }
         public void EndScene() { }
         public void Present() { }
+        public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes) { }
+        public void SetTexture(int stage, BaseTexture texture) { }
+        public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }
 
         /// <summary>
         /// The stand-in device is never lost, so it is always operational.
@@ -148,8 +151,5 @@ namespace Microsoft.DirectX.Direct3D
             if (DeviceLost != null) DeviceLost(this, EventArgs.Empty);
             if (DeviceReset != null) DeviceReset(this, EventArgs.Empty);
         }
-        public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes) { }
-        public void SetTexture(int stage, BaseTexture texture) { }
-        public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }
     }
 }
