@@ -309,12 +309,12 @@ namespace prj3DFilesBrowser
                                                             Object                deviceLock)
         {
             // The deepest hit wins; among hits at the same depth, the highest NumberAmongBrothers
-            // wins. For example, hits at depth 1 #3 and depth 2 #0 give depth 2 #0. j starts at -1
-            // so any depth beats it. The result is null when nothing visible is hit.
+            // wins. For example, hits at depth 1 #3 and depth 2 #0 give depth 2 #0. resultDepth
+            // starts at -1 so any depth beats it. The result is null when nothing visible is hit.
             cTreeOfRenderableFileSystemObjects result = null;
             cTreeOfRenderableFileSystemObjects hyperlinkInfo;
-            int i      = -1;
-            int j      = -1;
+            int resultNumberAmongBrothers = -1;
+            int resultDepth               = -1;
 
             // Iterate over document objects
             foreach (cRenderable renderable in _threadSafeListOfObjects.SyncGetItems())
@@ -330,17 +330,17 @@ namespace prj3DFilesBrowser
 
                     if (hyperlinkInfo != null)
                     {
-                        if (hyperlinkInfo.HierarchyDepth > j)
+                        if (hyperlinkInfo.HierarchyDepth > resultDepth)
                         {
-                            j      = hyperlinkInfo.HierarchyDepth;
-                            i      = hyperlinkInfo.NumberAmongBrothers;
-                            result = hyperlinkInfo;
+                            resultDepth               = hyperlinkInfo.HierarchyDepth;
+                            resultNumberAmongBrothers = hyperlinkInfo.NumberAmongBrothers;
+                            result                    = hyperlinkInfo;
                         }
-                        else if ((hyperlinkInfo.HierarchyDepth == j) && (hyperlinkInfo.NumberAmongBrothers > i))
+                        else if ((hyperlinkInfo.HierarchyDepth == resultDepth) && (hyperlinkInfo.NumberAmongBrothers > resultNumberAmongBrothers))
                         {
-                            j      = hyperlinkInfo.HierarchyDepth;
-                            i      = hyperlinkInfo.NumberAmongBrothers;
-                            result = hyperlinkInfo;
+                            resultDepth               = hyperlinkInfo.HierarchyDepth;
+                            resultNumberAmongBrothers = hyperlinkInfo.NumberAmongBrothers;
+                            result                    = hyperlinkInfo;
                         }
                     }
                 }

@@ -472,12 +472,12 @@ namespace prj3DFilesBrowser
                             new Vector3(0, (float)1.0, 0));
 
                         Size clientSize = this.ClientSize;
-                        float fieldOfView = (float)clientSize.Width / (float)clientSize.Height;
-                        // The value passed is in radians: 60 degrees is π/3 ≈ 1.047.
-                        float fieldOfViewDegrees = (float)(60.0 * Math.PI / 180.0);
+                        float aspectRatio = (float)clientSize.Width / clientSize.Height;
+                        // 60 degrees is π/3 ≈ 1.047 radians.
+                        float fieldOfViewRadians = (float)(60.0 * Math.PI / 180.0);
                         _device.Transform.Projection = Matrix.PerspectiveFovLH(
-                            fieldOfViewDegrees,
-                            fieldOfView,
+                            fieldOfViewRadians,
+                            aspectRatio,
                             NEAR_PLANE_DISTANCE,
                             FAR_PLANE_DISTANCE);
                     }
