@@ -402,7 +402,7 @@ namespace prj3DFilesBrowser
                         // The pointer's height is a fraction of the form, 0 at the top. Only the
                         // upper half lifts the camera. At 0.25, deltaHeight is 0.25 and the camera
                         // rises 0.25 * 2 * 2 = 1.0. From 0.5 downward the lift is 0.
-                        updateCameraPositionZoomed((float)Control.MousePosition.Y / (float)_renderer.Form.Height, _fileBeingViewed);
+                        updateCameraPositionZoomed((float)Control.MousePosition.Y / _renderer.Form.Height, _fileBeingViewed);
                     } 
                 }
                 // ... if full-resolution-display-mode is not active...   
@@ -668,7 +668,7 @@ namespace prj3DFilesBrowser
             // Release resources used by old full-resolution image
             if (_hiresPicture != null)
             {
-                // Releasing_Direct3d_resources
+                // Releasing Direct3d resources
                 _threadSafeListOfObjects.Remove(_hiresPicture);
                 _hiresPicture = null;
             }

@@ -50,12 +50,12 @@ namespace prj3DFilesBrowser
         }
         /// <summary>
         /// Width is the document height times the primary monitor's aspect. For example, 1920x1080
-        /// gives 0.75 * 1.778 ≈ 1.333 wide by 0.75 high. The float casts avoid integer division,
+        /// gives 0.75 * 1.778 ≈ 1.333 wide by 0.75 high. The float cast avoids integer division,
         /// which would give 1.
         /// </summary>
         private static SizeF CalculateDocumentSize()
         {
-            return new SizeF(DOCUMENT_HEIGHT * ((float)SystemInformation.PrimaryMonitorSize.Width / (float)SystemInformation.PrimaryMonitorSize.Height),
+            return new SizeF(DOCUMENT_HEIGHT * ((float)SystemInformation.PrimaryMonitorSize.Width / SystemInformation.PrimaryMonitorSize.Height),
                 DOCUMENT_HEIGHT);
         }
     }

@@ -17,7 +17,7 @@ namespace prj3DFilesBrowser
         /// Milliseconds slept per loop pass while the form is not the active form.
         /// </summary>
         private const int DURATION_OF_SLEEP_WHEN_INACTIVE = 50;
-        private const float FIELD_OF_VIEW_MULTIPLIER = (float)(800 / 600f);
+        private const float FIELD_OF_VIEW_MULTIPLIER = 800 / 600f;
         /// <summary>
         /// Geometry nearer than 0.2 or farther than 200 units is clipped. Keeping this ratio
         /// moderate matters with the 16-bit depth buffer.
@@ -469,7 +469,7 @@ namespace prj3DFilesBrowser
                         _device.Transform.View = Matrix.LookAtLH(
                             currentCameraPosition,
                             currentCameraTarget,
-                            new Vector3(0, (float)1.0, 0));
+                            new Vector3(0, 1, 0));
 
                         Size clientSize = this.ClientSize;
                         float aspectRatio = (float)clientSize.Width / clientSize.Height;

@@ -196,7 +196,7 @@ namespace prj3DFilesBrowser
             // separator, a backslash on Windows, and it is not doubled.
             if ( ! fileName.EndsWith(Path.DirectorySeparatorChar.ToString()) )
                 return fileName + Path.DirectorySeparatorChar;
-            return fileName.PadRight(1);
+            return fileName;
         }
 
         //------------------------------------------
@@ -306,9 +306,7 @@ namespace prj3DFilesBrowser
         //
         public cTreeOfRenderableFileSystemObjects findDocument(cRenderableFileSystemObject document)
         {
-            // Casting to object forces a reference comparison and bypasses any == overload on the
-            // document types.
-            if ((object)document == (object)_document)
+            if (document == _document)
                 return this;
 
             cTreeOfRenderableFileSystemObjects found;
